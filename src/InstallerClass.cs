@@ -18,7 +18,7 @@ namespace DorriDex.SetupClass
             InitializeComponent();
         }
 
-        private static string PluginFilePath
+        private static string AppDataFolderPath
         {
             get
             {
@@ -31,7 +31,7 @@ namespace DorriDex.SetupClass
         {
             get
             {
-                return PluginFilePath + "\\Databases\\CrmDB.db";
+                return AppDataFolderPath + "\\Databases\\CrmDB.db";
             }
         }
 
@@ -45,7 +45,7 @@ namespace DorriDex.SetupClass
 
             try
             {
-                // The database file lives inside PluginFilePath, so the recursive delete below
+                // The database file lives inside AppDataFolderPath, so the recursive delete below
                 // would remove it too; deleting it first only changes which error is reported if
                 // it is locked.
                 if (File.Exists(DatabaseFilePath))
@@ -53,11 +53,11 @@ namespace DorriDex.SetupClass
                     File.Delete(DatabaseFilePath);
                 }
 
-                if (Directory.Exists(PluginFilePath))
+                if (Directory.Exists(AppDataFolderPath))
                 {
                     // Recursive: removes every file and subfolder under the roaming TeldatroCRM
                     // folder, not only the database.
-                    Directory.Delete(PluginFilePath, true);
+                    Directory.Delete(AppDataFolderPath, true);
                 }
             }
             catch (Exception ex)
